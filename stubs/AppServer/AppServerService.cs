@@ -38,11 +38,11 @@ namespace AppServer
             return oArreglo == null ? Convert.ToString(value) : "{ " + string.Join(", ", Array.ConvertAll(oArreglo, Text)) + " }";
         }
 
-        private static string Join(string separator, object[] first, object[] rest)
+        private static string Join(object[] first, object[] rest)
         {
             List<object> oItems = new List<object>(first);
             if (rest != null) oItems.AddRange(rest);
-            return string.Join(separator, oItems.ConvertAll(Text));
+            return string.Join("|", oItems.ConvertAll(Text));
         }
 
         /// <summary>
@@ -73,13 +73,13 @@ namespace AppServer
         {
             Log("AS_GetRecords", ProviderName, Count, Options, CommandText, Params, OwnerData);
             RecsOut = Count;
-            return Join("|", new object[] { Provider(ProviderName), user, company, CommandText }, Params);
+            return Join(new object[] { Provider(ProviderName), user, company, CommandText }, Params);
         }
 
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
             Log("AS_DataRequest", ProviderName, Data);
-            return Join("|", new object[] { Provider(ProviderName) }, Data);
+            return Join(new object[] { Provider(ProviderName) }, Data);
         }
 
         public object AS_GetProviderNames()
@@ -91,13 +91,13 @@ namespace AppServer
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
             Log("AS_GetParams", ProviderName, OwnerData);
-            return Join("|", new object[] { Provider(ProviderName), OwnerData }, null);
+            return Join(new object[] { Provider(ProviderName), OwnerData }, null);
         }
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
             Log("AS_RowRequest", ProviderName, Row, RequestType, OwnerData);
-            return Join("|", new object[] { Provider(ProviderName), Row, RequestType, OwnerData }, null);
+            return Join(new object[] { Provider(ProviderName), Row, RequestType, OwnerData }, null);
         }
 
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
@@ -143,7 +143,7 @@ namespace AppServer
         public void BuscarPathProgramaArreglo(object[] pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object[] pDataOUT)
         {
             Log("BuscarPathProgramaArreglo", pArrPrograma, pStParams, pStTipUsua, pStCodUsua);
-            pDataOUT = Array.ConvertAll(pArrPrograma, p => (object)Join("|", new object[] { p, pStParams, pStTipUsua, pStCodUsua }, null));
+            pDataOUT = Array.ConvertAll(pArrPrograma, p => (object)Join(new object[] { p, pStParams, pStTipUsua, pStCodUsua }, null));
         }
 
         public int GenerarRMT(object[] pDataIN)
