@@ -60,18 +60,18 @@ namespace KNmRdepsBD
                 throw new COMException(e.Message);              
             }
 
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationException e)
             {
-                // Reconnects and logs in again, then retries once. A second failure escapes this
-                // handler unwrapped, because catch clauses do not guard each other.
+                // Reconnects and logs in again, but does not resend: the server may already have
+                // applied the delta.
                 InicializaServer();
-                object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); return ((obj == null) ? DBNull.Value : obj);
+                throw new COMException(e.Message);
             }
                     
-            catch (System.TimeoutException)
+            catch (System.TimeoutException e)
             {
                 InicializaServer();
-                object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); return ((obj == null) ? DBNull.Value : obj);
+                throw new COMException(e.GetType().FullName + Message);
                      
             }
 
@@ -481,8 +481,8 @@ namespace KNmRdepsBD
         }
 
         /// <summary>
-        /// One of the few non-AS calls that reconnects and retries after a drop or timeout. The
-        /// retry repeats the SQL, so a statement that already ran on the server may run twice.
+        /// One of the few non-AS calls that reconnects after a drop or timeout. The SQL is not
+        /// sent again, because a statement that already ran on the server would run twice.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -500,24 +500,16 @@ namespace KNmRdepsBD
                 throw new COMException(e.Message);                
             }
 
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationException e)
             {
                 InicializaServer();
-                object[] arreglo = (object[])pDataIN;
-                object[] arregloTMP;
-                int iTMP = com.EjecutarSQL(arreglo, out arregloTMP, out pStError);
-                pDataOUT = arregloTMP;
-                return iTMP;          
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
 
-            catch (System.TimeoutException)
+            catch (System.TimeoutException e)
             {
                 InicializaServer();
-                object[] arreglo = (object[])pDataIN;
-                object[] arregloTMP;
-                int iTMP = com.EjecutarSQL(arreglo, out arregloTMP, out pStError);
-                pDataOUT = arregloTMP;
-                return iTMP;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
 
             catch (Exception e)
@@ -588,13 +580,14 @@ namespace KNmRdepsBD
 
 
         /// <summary>
-        /// Must be called before any other member. Each call replaces com without closing the
-        /// previous channel.
+        /// Must be called before any other member. Each call aborts the previous channel and
+        /// replaces com.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null) ((System.ServiceModel.ICommunicationObject)com).Abort();
             com = new ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -156,13 +157,50 @@ namespace Tests
             Assert.Equal("Sentencia SQL vacía", stError);
         }
 
+        /// <summary>
+        /// Counts the stand-in's printed calls to one operation, and drops the server's session
+        /// after the first has run, before its answer goes out.
+        /// </summary>
+        private class Corte : StringWriter
+        {
+            private readonly string operation;
+            public int iVeces;
+
+            public Corte(string operation) { this.operation = operation; }
+
+            public override void WriteLine(string value)
+            {
+                if (value.StartsWith(operation + "(") && iVeces++ == 0) OperationContext.Current.Channel.Abort();
+            }
+        }
+
         [Fact]
-        public void AfterARestartAS_GetRecordsAndEjecutarSQLReplayTheLoginAndRetry()
+        public void AWriteWhoseAnswerIsLostIsNotSentTwice()
+        {
+            TextWriter oConsola = Console.Out;
+            try
+            {
+                KNmRdeps oServer = Conectar();
+                Corte oCorte = new Corte("EjecutarSQL");
+                Console.SetOut(oCorte);
+                Assert.Throws<COMException>(() => oServer.EjecutarSQL(new object[] { "UPDATE NOMINA" }, out oData, out stError));
+                Assert.Equal(1, oCorte.iVeces);
+                oCorte = new Corte("AS_ApplyUpdates");
+                Console.SetOut(oCorte);
+                Assert.Throws<COMException>(() => oServer.AS_ApplyUpdates("Nomina", "delta", 0, out iCount, ref oOwner));
+                Assert.Equal(1, oCorte.iVeces);
+            }
+            finally { Console.SetOut(oConsola); }
+        }
+
+        [Fact]
+        public void AfterARestartAS_GetRecordsRetriesAndEjecutarSQLReconnectsWithoutResending()
         {
             KNmRdeps oServer = Conectar("ana");
             Reiniciar();
             Assert.Equal("Nomina|ana||q", oServer.AS_GetRecords("Nomina", 1, out iCount, 0, "q", ref oParams, ref oOwner));
             Reiniciar();
+            Assert.Throws<COMException>(() => oServer.EjecutarSQL(new object[] { "SELECT 1" }, out oData, out stError));
             Assert.Equal(0, oServer.EjecutarSQL(new object[] { "SELECT 1" }, out oData, out stError));
         }
 
