@@ -11,7 +11,7 @@ namespace KNmRdepsBD
         /// <summary>
         /// Must be called first: it creates the service channel that every other member uses.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStServicio);
 
         /// <summary>
         /// A result of 1 means the login failed, and p_txtError then holds the reason.

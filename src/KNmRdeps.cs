@@ -37,7 +37,7 @@ namespace KNmRdepsBD
         /// <summary>
         /// Arguments of the last Set_Appserver, reused by InicializaServer to rebuild the channel.
         /// </summary>
-        private string g_valueA, g_valueB;
+        private string g_servidor, g_servicio;
 
         #endregion
 
@@ -570,7 +570,7 @@ namespace KNmRdepsBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_servicio);
             // A login result of 1 raises the service's error text. A transport failure during this
             // login returns 0 and does not throw, so the retry that follows runs on the new
             // channel anyway.
@@ -583,12 +583,12 @@ namespace KNmRdepsBD
         /// Must be called before any other member. Each call aborts the previous channel and
         /// replaces com.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_servicio = pStServicio;
             if (com != null) ((System.ServiceModel.ICommunicationObject)com).Abort();
-            com = new ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IAppServerService>(pStServidor, pStServicio).Channel;
         }
 
 

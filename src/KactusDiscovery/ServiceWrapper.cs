@@ -3,16 +3,16 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens the session channel to the service valueB at valueA (host:port) over net.tcp.
+    /// Opens the session channel to the service pStServicio at pStServidor (host:port) over net.tcp.
     /// </summary>
     public class ServiceWrapper<T>
     {
         private T channel;
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string pStServidor, string pStServicio)
         {
             NetTcpBinding oBinding = new NetTcpBinding(SecurityMode.None);
-            ChannelFactory<T> oFactory = new ChannelFactory<T>(oBinding, new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            ChannelFactory<T> oFactory = new ChannelFactory<T>(oBinding, new EndpointAddress("net.tcp://" + pStServidor + "/" + pStServicio));
             channel = oFactory.CreateChannel();
         }
 
