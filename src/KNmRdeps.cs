@@ -71,7 +71,7 @@ namespace KNmRdepsBD
             catch (System.TimeoutException e)
             {
                 InicializaServer();
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
                      
             }
 
@@ -155,7 +155,7 @@ namespace KNmRdepsBD
             {
                 // The text is the fixed idle-timeout message, not the exception's own message, so
                 // the client shows a prompt to log in again.
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
 
             catch (Exception e)
@@ -180,7 +180,7 @@ namespace KNmRdepsBD
 
             catch (System.TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
 
             catch (Exception e)
@@ -205,7 +205,7 @@ namespace KNmRdepsBD
 
             catch (System.TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
 
             catch (Exception e)
@@ -230,7 +230,7 @@ namespace KNmRdepsBD
 
             catch (System.TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
 
             catch (Exception e)
@@ -256,7 +256,7 @@ namespace KNmRdepsBD
 
             catch (System.TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
 
             catch (Exception e)
@@ -329,12 +329,12 @@ namespace KNmRdepsBD
 
             catch (System.ServiceModel.CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
 
             catch (System.TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
 
             catch (Exception e)
@@ -357,12 +357,12 @@ namespace KNmRdepsBD
             {
                 // Separated by two spaces, so the type name and the idle-timeout message stay
                 // distinct in the client's error text.
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
 
             catch (System.TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
 
             catch (Exception e)
@@ -383,12 +383,12 @@ namespace KNmRdepsBD
 
             catch (System.ServiceModel.CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
 
             catch (System.TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
 
             catch (Exception e)
@@ -412,12 +412,12 @@ namespace KNmRdepsBD
 
             catch (System.ServiceModel.CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
 
             catch (System.TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
 
             catch (Exception e)
@@ -441,12 +441,12 @@ namespace KNmRdepsBD
 
             catch (System.ServiceModel.CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
 
             catch (System.TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
 
             catch (Exception e)
@@ -468,12 +468,12 @@ namespace KNmRdepsBD
 
             catch (System.ServiceModel.CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
 
             catch (System.TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
 
             catch (Exception e)
@@ -503,13 +503,13 @@ namespace KNmRdepsBD
             catch (System.ServiceModel.CommunicationException e)
             {
                 InicializaServer();
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
 
             catch (System.TimeoutException e)
             {
                 InicializaServer();
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
 
             catch (Exception e)
@@ -534,12 +534,12 @@ namespace KNmRdepsBD
 
             catch (System.ServiceModel.CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
 
             catch (System.TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
 
             catch (Exception e)
@@ -555,7 +555,7 @@ namespace KNmRdepsBD
         /// Fixed client-facing text used in place of exception messages for timeouts and
         /// communication errors on the calls that do not retry.
         /// </summary>
-        String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        String MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KNmRdeps()
         {
