@@ -428,10 +428,7 @@ namespace KNmRdepsBD
         {
             try
             {
-                object[] archi = (object[])pDataIN;
-                int iRetorno = com.GenerarRMT(archi);
-
-                return iRetorno;
+                return com.GenerarRMT((object[])pDataIN);
             }
 
             catch (System.ServiceModel.FaultException e)
@@ -457,8 +454,7 @@ namespace KNmRdepsBD
         {
             try
             {
-                object[] archi = (object[])pDataIN;
-                com.AsignaEmpresa(archi);
+                com.AsignaEmpresa((object[])pDataIN);
             }
 
             catch (System.ServiceModel.FaultException e)
@@ -604,11 +600,11 @@ namespace KNmRdepsBD
                 // A faulted WCF channel throws on Close, so it is aborted instead.
                 if (((System.ServiceModel.IClientChannel)com).State == System.ServiceModel.CommunicationState.Faulted)
                 {
-                    ((System.ServiceModel.ICommunicationObject)(System.ServiceModel.IClientChannel)com).Abort();
+                    ((System.ServiceModel.IClientChannel)com).Abort();
                 }
                 else
                 {
-                    ((System.ServiceModel.ICommunicationObject)(System.ServiceModel.IClientChannel)com).Close();
+                    ((System.ServiceModel.IClientChannel)com).Close();
                 }
             }
         }
