@@ -1,4 +1,4 @@
-// Plays the legacy COM client's part: creates KNmRdeps, logs in, and calls each job once.
+// Plays the legacy COM client's part: creates KNmRdeps, logs in, and calls each member once.
 using System;
 using System.Runtime.InteropServices;
 using KNmRdepsBD;
